@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 namespace Bed_Time_Nursery_Rhymes
 {
@@ -871,11 +870,11 @@ namespace Bed_Time_Nursery_Rhymes
             }
             else
             {
-                spriteBatch.Draw(images[Show.Frames[Show.Current_Frame]], Vector2.Zero, Color.Lerp(Color.White, Color.TransparentBlack, Show.Transition / (float)Show.Transition_Max));
-                spriteBatch.Draw(text[Show.Frames[Show.Current_Frame]], Vector2.Zero, Color.Lerp(Color.White, Color.TransparentBlack, Show.Transition / (float)Show.Transition_Max));
+                spriteBatch.Draw(images[Show.Frames[Show.Current_Frame]], Vector2.Zero, Color.Lerp(Color.White, Color.Transparent, Show.Transition / (float)Show.Transition_Max));
+                spriteBatch.Draw(text[Show.Frames[Show.Current_Frame]], Vector2.Zero, Color.Lerp(Color.White, Color.Transparent, Show.Transition / (float)Show.Transition_Max));
 
-                spriteBatch.Draw(images[Show.Frames[Show.Next_Frame]], Vector2.Zero, Color.Lerp(Color.TransparentBlack, Color.White, Show.Transition / (float)Show.Transition_Max));
-                spriteBatch.Draw(text[Show.Frames[Show.Next_Frame]], Vector2.Zero, Color.Lerp(Color.TransparentBlack, Color.White, Show.Transition / (float)Show.Transition_Max));
+                spriteBatch.Draw(images[Show.Frames[Show.Next_Frame]], Vector2.Zero, Color.Lerp(Color.Transparent, Color.White, Show.Transition / (float)Show.Transition_Max));
+                spriteBatch.Draw(text[Show.Frames[Show.Next_Frame]], Vector2.Zero, Color.Lerp(Color.Transparent, Color.White, Show.Transition / (float)Show.Transition_Max));
             }
 
             Scroll_Draw();

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Bed_Time_Nursery_Rhymes;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Rhymes.Tests
+{
+    /// <summary>
+    /// Runs the real Game1, made as Program.Main makes it, with stand-in pads attached, and steps a
+    /// script from a component after each of the game's updates. The script yields a number of
+    /// frames to wait, or a condition to wait for; the game exits when the script ends.
+    /// </summary>
+    class GameRun : DrawableGameComponent
+    {
+        public readonly new Game1 Game;
+        public readonly VirtualGamePad[] Pads;
+        public int Frame;
+        public Color[] Screen;
+        public bool Capture;
+        IEnumerator<object> Script;
+        Func<bool> Until;
+        int Wait, Limit;
+
+        GameRun(Game1 game, int pads) : base(game)
+        {
+            Game = game;
+            Pads = Enumerable.Range(0, pads).Select(i => new VirtualGamePad()).ToArray();
+        }
+
+        public static GameRun Play(Func<GameRun, IEnumerable<object>> script, int pads = 1)
+        {
+            using (Game1 game = new Game1())
+            {
+                var run = new GameRun(game, pads);
+                run.Script = script(run).GetEnumerator();
+                game.Components.Add(run);
+                game.Run();
+                return run;
+            }
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            Frame++;
+            if (Until != null)
+            {
+                if (!Until()) { if (--Limit == 0) throw new TimeoutException("condition not met in time at frame " + Frame); return; }
+                Until = null;
+            }
+            else if (--Wait > 0) return;
+
+            if (!Script.MoveNext()) { Game.Exit(); return; }
+            if (Script.Current is int frames) Wait = frames;
+            else { Until = (Func<bool>)Script.Current; Limit = 1200; }
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            if (!Capture) return;
+            Screen = new Color[1280 * 720];
+            GraphicsDevice.GetBackBufferData(Screen);
+            Capture = false;
+        }
+
+        /// <summary>Dark pixels of the last captured frame within a rectangle.</summary>
+        public int DarkPixels(Rectangle area)
+        {
+            int count = 0;
+            for (int y = area.Top; y < area.Bottom; y++)
+                for (int x = area.Left; x < area.Right; x++)
+                    if (Screen[y * 1280 + x].R < 64) count++;
+            return count;
+        }
+
+        /// <summary>A private field of the game, or of one of its objects, by name.</summary>
+        public T Get<T>(string field, object from = null)
+        {
+            from = from ?? Game;
+            return (T)from.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(from);
+        }
+
+        public string State { get { return Get<object>("State").ToString(); } }
+
+        public bool Faded { get { return Get<int>("Fade") == 0 && Get<int>("FadeTarget") == 0; } }
+
+        /// <summary>Whether a cue of that name is playing in the game's audio engine.</summary>
+        public bool Playing(string cue)
+        {
+            var engine = Get<AudioEngine>("MyAudioEngine");
+            return Get<List<Cue>>("ActiveCues", engine).Any(c => c.Name == cue && c.IsPlaying);
+        }
+
+        /// <summary>Presses a button on a pad for one frame of the game, then releases it.</summary>
+        public IEnumerable<object> Tap(Buttons button, int pad = 0)
+        {
+            Pads[pad].Press(button);
+            yield return 1;
+            Pads[pad].Release(button);
+        }
+
+        /// <summary>From the start to the main menu, with Start on the first pad.</summary>
+        public IEnumerable<object> ToMenu()
+        {
+            yield return (Func<bool>)(() => State == "Title" && Faded);
+            foreach (var step in Tap(Buttons.Start)) yield return step;
+            yield return 1;
+        }
+    }
+}
