@@ -1,7 +1,8 @@
 // Stand-in for a game pad, for machines that have none and cannot make one for another process.
 // It attaches an SDL virtual game controller (15 standard buttons, 6 axes) inside the game's own
 // process, through the same SDL library that MonoGame loaded, so GamePad.GetState reads it as a
-// connected pad like any real one. Create it after the Game (which starts SDL) and before Run.
+// connected pad like any real one, from the game's next update on. Create it after the Game (which
+// starts SDL) and before Run.
 using System;
 using System.IO;
 using System.Linq;
@@ -54,12 +55,17 @@ namespace Microsoft.Xna.Framework.Input
         void SetButton(Buttons button, byte value)
         {
             ((delegate* unmanaged[Cdecl]<IntPtr, int, byte, int>)Function("SDL_JoystickSetVirtualButton"))(Joystick, Array.IndexOf(ButtonOrder, button), value);
+            Update();
         }
 
         /// <summary>Moves the left stick across, from -1 (left) to 1 (right).</summary>
         public void MoveLeftStickX(float x)
         {
             ((delegate* unmanaged[Cdecl]<IntPtr, int, short, int>)Function("SDL_JoystickSetVirtualAxis"))(Joystick, AxisLeftX, (short)(x * short.MaxValue));
+            Update();
         }
+
+        /// <summary>SDL takes the new state in at once, not at its next event poll.</summary>
+        static void Update() { ((delegate* unmanaged[Cdecl]<void>)Function("SDL_JoystickUpdate"))(); }
     }
 }

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Bed_Time_Nursery_Rhymes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -25,8 +27,9 @@ namespace Rhymes.Tests
         public Color[] Screen;
         public bool Capture;
         IEnumerator<object> Script;
-        Func<bool> Until;
+        Func<bool> Condition;
         int Wait, Limit;
+        ExceptionDispatchInfo Failure;
 
         GameRun(Game1 game, int pads) : base(game)
         {
@@ -36,29 +39,59 @@ namespace Rhymes.Tests
 
         public static GameRun Play(Func<GameRun, IEnumerable<object>> script, int pads = 1)
         {
-            using (Game1 game = new Game1())
+            GameRun run;
+            try
             {
-                var run = new GameRun(game, pads);
-                run.Script = script(run).GetEnumerator();
-                game.Components.Add(run);
-                game.Run();
-                return run;
+                using (Game1 game = new Game1())
+                {
+                    run = new GameRun(game, pads);
+                    run.Script = script(run).GetEnumerator();
+                    game.Components.Add(run);
+                    game.Run();
+                }
             }
+            finally { ResetMonoGame(); }
+            if (run.Failure != null) run.Failure.Throw();
+            return run;
         }
 
+        /// <summary>
+        /// MonoGame keeps two static states past a game's end that break the next game in the same
+        /// process: the closed game's GL context, queued for deletion after SDL has quit (MonoGame
+        /// issue 7353), and the sound system marked as started though its OpenAL device is closed.
+        /// </summary>
+        static void ResetMonoGame()
+        {
+            var statics = BindingFlags.NonPublic | BindingFlags.Static;
+            ((List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", statics).GetValue(null)).Clear();
+            var sound = typeof(SoundEffect).GetField("_systemState", statics);
+            sound.SetValue(null, Enum.ToObject(sound.FieldType, 0)); // NotInitialized
+        }
+
+        /// <summary>A failed step ends the game, which then closes as usual before the test fails.</summary>
         public override void Update(GameTime gameTime)
         {
             Frame++;
-            if (Until != null)
+            try { Step(); }
+            catch (Exception e)
             {
-                if (!Until()) { if (--Limit == 0) throw new TimeoutException("condition not met in time at frame " + Frame); return; }
-                Until = null;
+                Failure = ExceptionDispatchInfo.Capture(e);
+                Game.Exit();
+            }
+        }
+
+        void Step()
+        {
+            if (Condition != null)
+            {
+                if (!Condition()) { if (--Limit == 0) throw new TimeoutException("condition not met in time at frame " + Frame + " in " + State + " fade " + Get<int>("Fade") + "/" + Get<int>("FadeTarget")); return; }
+                Condition = null;
             }
             else if (--Wait > 0) return;
 
             if (!Script.MoveNext()) { Game.Exit(); return; }
             if (Script.Current is int frames) Wait = frames;
-            else { Until = (Func<bool>)Script.Current; Limit = 1200; }
+            else { Condition = (Func<bool>)Script.Current; Limit = 1200; }
         }
 
         public override void Draw(GameTime gameTime)
@@ -108,9 +141,18 @@ namespace Rhymes.Tests
         /// <summary>From the start to the main menu, with Start on the first pad.</summary>
         public IEnumerable<object> ToMenu()
         {
-            yield return (Func<bool>)(() => State == "Title" && Faded);
+            yield return Until(() => State == "Title" && Faded);
             foreach (var step in Tap(Buttons.Start)) yield return step;
-            yield return 1;
+        }
+
+        public static object Until(Func<bool> condition) { return condition; }
+
+        /// <summary>Waits for the next drawn frame and reads it back.</summary>
+        public object Captured()
+        {
+            Screen = null;
+            Capture = true;
+            return Until(() => Screen != null);
         }
     }
 }

@@ -19,11 +19,10 @@ namespace Rhymes.Tests
         static IEnumerable<object> Script(GameRun run)
         {
             Assert.Equal("Load", run.State);
-            run.Capture = true;
-            yield return (Func<bool>)(() => run.Screen != null);
+            yield return run.Captured();
             Assert.True(run.DarkPixels(new Rectangle(560, 330, 160, 60)) > 50, "LOADING is drawn in the centre");
 
-            yield return (Func<bool>)(() => run.State == "Title" && run.Faded);
+            yield return GameRun.Until(() => run.State == "Title" && run.Faded);
             Assert.All(run.Get<Texture2D[]>("images").Concat(run.Get<Texture2D[]>("text")).Concat(run.Get<Texture2D[]>("cards")), Assert.NotNull);
             Assert.True(run.Get<bool>("Press_Start"));
             Assert.True(run.Playing("Nursery Rhymes_Welcome 01"));
