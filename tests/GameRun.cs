@@ -119,6 +119,23 @@ namespace Rhymes.Tests
             return (T)from.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(from);
         }
 
+        public void Set(string field, object value, object on)
+        {
+            on.GetType().GetField(field).SetValue(on, value);
+        }
+
+        /// <summary>The volume of the game's Music category.</summary>
+        public float MusicVolume { get { return Get<float[]>("_volume", Get<AudioCategory>("VolumeMusic"))[0]; } }
+
+        /// <summary>Whether a pixel of the last captured frame has a placeholder texture's flat colour.</summary>
+        public bool Shows(Texture2D texture, int x, int y)
+        {
+            var colour = new Color[1];
+            texture.GetData(0, new Rectangle(0, 0, 1, 1), colour, 0, 1);
+            Color pixel = Screen[y * 1280 + x];
+            return Math.Abs(pixel.R - colour[0].R) < 3 && Math.Abs(pixel.G - colour[0].G) < 3 && Math.Abs(pixel.B - colour[0].B) < 3;
+        }
+
         public string State { get { return Get<object>("State").ToString(); } }
 
         public bool Faded { get { return Get<int>("Fade") == 0 && Get<int>("FadeTarget") == 0; } }
@@ -130,12 +147,13 @@ namespace Rhymes.Tests
             return Get<List<Cue>>("ActiveCues", engine).Any(c => c.Name == cue && c.IsPlaying);
         }
 
-        /// <summary>Presses a button on a pad for one frame of the game, then releases it.</summary>
+        /// <summary>Presses a button on a pad for one frame of the game, then releases it for one.</summary>
         public IEnumerable<object> Tap(Buttons button, int pad = 0)
         {
             Pads[pad].Press(button);
             yield return 1;
             Pads[pad].Release(button);
+            yield return 1;
         }
 
         /// <summary>From the start to the main menu, with Start on the first pad.</summary>
