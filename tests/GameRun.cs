@@ -48,6 +48,7 @@ namespace Rhymes.Tests
                     run.Script = script(run).GetEnumerator();
                     game.Components.Add(run);
                     game.Run();
+                    run.DisposeSounds();
                 }
             }
             finally { ResetMonoGame(); }
@@ -56,7 +57,7 @@ namespace Rhymes.Tests
         }
 
         /// <summary>
-        /// MonoGame keeps two static states past a game's end that break the next game in the same
+        /// MonoGame keeps static state past a game's end that breaks the next game in the same
         /// process: the closed game's GL context, queued for deletion after SDL has quit (MonoGame
         /// issue 7353), and the sound system marked as started though its OpenAL device is closed.
         /// </summary>
@@ -66,6 +67,23 @@ namespace Rhymes.Tests
             ((List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", statics).GetValue(null)).Clear();
             var sound = typeof(SoundEffect).GetField("_systemState", statics);
             sound.SetValue(null, Enum.ToObject(sound.FieldType, 0)); // NotInitialized
+        }
+
+        /// <summary>
+        /// Frees the game's waves and the sound instances that MonoGame pools across games while
+        /// their OpenAL device is still open; left to the finalizers, they would free sources and
+        /// buffers of the next game's device.
+        /// </summary>
+        void DisposeSounds()
+        {
+            Get<WaveBank>("MyWaveBank").Dispose();
+            var pool = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool");
+            foreach (string field in new[] { "_playingInstances", "_pooledInstances" })
+            {
+                var instances = (List<SoundEffectInstance>)pool.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                foreach (var instance in instances.ToArray()) instance.Dispose();
+                instances.Clear();
+            }
         }
 
         /// <summary>A failed step ends the game, which then closes as usual before the test fails.</summary>
