@@ -38,8 +38,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static IAsyncResult BeginShowMessageBox(PlayerIndex player, string title, string text, IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
-            if (IsVisible) throw new InvalidOperationException("The guide is already visible.");
-
             Console.WriteLine("[" + icon + "] " + title + " (player " + player + ")");
             Console.WriteLine(text);
             Console.WriteLine("Buttons: " + string.Join(", ", buttons));

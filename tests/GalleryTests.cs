@@ -59,15 +59,7 @@ namespace Rhymes.Tests
         [Fact]
         public void TrialLocksBrowsingAndBOpensTheMarketplaceOnlyForASignedInProfile()
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try { Play(run => Trial(run, output)); }
-            finally
-            {
-                Console.SetOut(console);
-                Gamer.SignedInGamers.Clear();
-            }
+            PlayCapturingOutput((run, output) => Trial(run, output));
         }
 
         static IEnumerable<object> Trial(GameRun run, StringWriter output)
@@ -88,9 +80,7 @@ namespace Rhymes.Tests
             Assert.DoesNotContain("Marketplace", output.ToString());
             Assert.DoesNotContain("MESSAGE", output.ToString());
 
-            var gamer = new SignedInGamer(PlayerIndex.One) { IsSignedInToLive = true };
-            gamer.Privileges.AllowPurchaseContent = true;
-            Gamer.SignedInGamers.Add(gamer);
+            SignInToLive(PlayerIndex.One);
             run.Pads[0].Press(Buttons.B);
             yield return 1;
             run.Pads[0].Release(Buttons.B);

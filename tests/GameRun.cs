@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using Bed_Time_Nursery_Rhymes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -54,6 +56,28 @@ namespace Rhymes.Tests
             finally { ResetMonoGame(); }
             if (run.Failure != null) run.Failure.Throw();
             return run;
+        }
+
+        /// <summary>Runs a game with standard output captured; signs out any profile the script signs in.</summary>
+        public static void PlayCapturingOutput(Func<GameRun, StringWriter, IEnumerable<object>> script)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { Play(run => script(run, output)); }
+            finally
+            {
+                Console.SetOut(console);
+                Gamer.SignedInGamers.Clear();
+            }
+        }
+
+        /// <summary>Signs a profile in to LIVE on a player's pad, with the purchase privilege.</summary>
+        public static void SignInToLive(PlayerIndex player)
+        {
+            var gamer = new SignedInGamer(player) { IsSignedInToLive = true };
+            gamer.Privileges.AllowPurchaseContent = true;
+            Gamer.SignedInGamers.Add(gamer);
         }
 
         /// <summary>

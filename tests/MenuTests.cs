@@ -107,15 +107,7 @@ namespace Rhymes.Tests
         [Fact]
         public void UnlockShowsAMessageWithoutAProfileAndTheMarketplaceWithOne()
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try { Play(run => Unlock(run, output)); }
-            finally
-            {
-                Console.SetOut(console);
-                Gamer.SignedInGamers.Clear();
-            }
+            PlayCapturingOutput((run, output) => Unlock(run, output));
         }
 
         static IEnumerable<object> Unlock(GameRun run, StringWriter output)
@@ -136,9 +128,7 @@ namespace Rhymes.Tests
             foreach (var step in run.Tap(Buttons.LeftShoulder)) yield return step;
             Assert.False(run.Get<bool>("Music_Is_On")); // the menu works again
 
-            var gamer = new SignedInGamer(PlayerIndex.One) { IsSignedInToLive = true };
-            gamer.Privileges.AllowPurchaseContent = true;
-            Gamer.SignedInGamers.Add(gamer);
+            SignInToLive(PlayerIndex.One);
             run.Pads[0].Press(Buttons.B);
             yield return 1;
             Assert.True(run.Playing("click_press"));
