@@ -7,7 +7,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Microsoft.Xna.Framework.Input;
 
 namespace Microsoft.Xna.Framework.Input
 {
