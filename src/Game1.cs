@@ -1128,9 +1128,9 @@ namespace Bed_Time_Nursery_Rhymes
                     Error.Requested = false;
                 }
 
-                // Polled every frame; EndShowMessageBox completes the async call, and Show is
-                // cleared only then.
-                if (Error.Result.IsCompleted)
+                // Polled every frame once this box is open; EndShowMessageBox completes the async
+                // call, and Show is cleared only then.
+                if (!Error.Requested && Error.Result.IsCompleted)
                 {
                     Guide.EndShowMessageBox(Error.Result);
                     Error.Show = false;

@@ -117,8 +117,9 @@ namespace Rhymes.Tests
             yield return 1;
             run.Pads[0].Release(Buttons.B);
             Assert.True(run.Get<object>("Error").GetType().GetField("Show").GetValue(run.Get<object>("Error")) is true);
-            run.Pads[0].Press(Buttons.LeftShoulder); // read while the box is open: ignored
-            yield return 1;
+            OpenTheGuide(); // the box waits while the Guide is open
+            run.Pads[0].Press(Buttons.LeftShoulder); // read while the box waits or is open: ignored
+            yield return 2;
             run.Pads[0].Release(Buttons.LeftShoulder);
             Assert.Contains("MESSAGE FOR PLAYER 1", output.ToString());
             Assert.Contains("A signed in gamer profile is required", output.ToString());
@@ -128,6 +129,14 @@ namespace Rhymes.Tests
             foreach (var step in run.Tap(Buttons.LeftShoulder)) yield return step;
             Assert.False(run.Get<bool>("Music_Is_On")); // the menu works again
 
+            run.Pads[0].Press(Buttons.B);
+            yield return 1;
+            run.Pads[0].Release(Buttons.B);
+            OpenTheGuide(); // again: the last box's ended result must not stand for the new one
+            yield return 2;
+            Assert.Equal(2, Regex.Matches(output.ToString(), "MESSAGE FOR PLAYER").Count);
+            yield return 2;
+
             SignInToLive(PlayerIndex.One);
             run.Pads[0].Press(Buttons.B);
             yield return 1;
@@ -135,8 +144,14 @@ namespace Rhymes.Tests
             yield return 20; // held: acts once
             run.Pads[0].Release(Buttons.B);
             Assert.Single(Regex.Matches(output.ToString(), "Marketplace shown to player One"));
-            Assert.Single(Regex.Matches(output.ToString(), "MESSAGE FOR PLAYER"));
+            Assert.Equal(2, Regex.Matches(output.ToString(), "MESSAGE FOR PLAYER").Count);
             Assert.True(Guide.IsTrialMode);
+        }
+
+        /// <summary>Opens the Guide with a box of the test's own; the guide stand-in closes it on its next update.</summary>
+        static void OpenTheGuide()
+        {
+            Guide.BeginShowMessageBox(PlayerIndex.One, "THE GUIDE", "", new List<string> { "Ok" }, 0, MessageBoxIcon.None, null, null);
         }
 
         [Theory]
