@@ -733,12 +733,15 @@ namespace Bed_Time_Nursery_Rhymes
                 if (Gallery.Move_Speed < 0) Image = Gallery.Image + 1;
                 else Image = Gallery.Image - 1;
 
+                // Placed by its side of the centre before the wrap, so a wrapped image slides in too.
+                int Place = Image;
+
                 // Wrap keeps the index within 0 to 29 when sliding past either end.
                 if (Image < 0) Image = images.Length - 1;
                 if (Image > images.Length - 1) Image = 0;
 
-                spriteBatch.Draw(images[Image], new Vector2(640 + Image * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp((.3f), .25f - .0001f * Math.Abs(640 + Image * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
-                spriteBatch.Draw(text[Image], new Vector2(640 + Image * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp((.3f), .25f - .0001f * Math.Abs(640 + Image * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
+                spriteBatch.Draw(images[Image], new Vector2(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp((.3f), .25f - .0001f * Math.Abs(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
+                spriteBatch.Draw(text[Image], new Vector2(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp((.3f), .25f - .0001f * Math.Abs(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
             }
 
             for (int i = 0; i < images.Length; i++)
