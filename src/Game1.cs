@@ -669,8 +669,8 @@ namespace Bed_Time_Nursery_Rhymes
                 if (Gallery.Zoom_Timer > 0) Gallery.Zoom_Timer--;
             }
 
-            // Cards scroll only while Zoom_Timer is exactly 20.
-            if (Gallery.Zoom_Timer == 20) Scroll_Move();
+            // Cards scroll only while the zoom is complete.
+            if (Gallery.Zoom_Timer == Gallery.Zoom_Timer_Max) Scroll_Move();
         }
 
         void Gallery_Draw()
@@ -776,7 +776,7 @@ namespace Bed_Time_Nursery_Rhymes
                 spriteBatch.Draw(text[Gallery.Image], new Vector2(640, 360), null, Color.White, 0f, new Vector2(images[Gallery.Image].Width / 2, images[Gallery.Image].Height / 2), MathHelper.Lerp(.3f, 1f, Gallery.Zoom_Timer / Gallery.Zoom_Timer_Max), SpriteEffects.None, 0f);
             }
 
-            if (Gallery.Zoom_Timer == 20)
+            if (Gallery.Zoom_Timer == Gallery.Zoom_Timer_Max)
             {
                 Scroll_Draw();
             }
