@@ -329,7 +329,7 @@ namespace Bed_Time_Nursery_Rhymes
                 image_control_ls = this.Content.Load<Texture2D>("control_ls");
                 image_control_back = this.Content.Load<Texture2D>("control_back");
                 image_control_dpad = this.Content.Load<Texture2D>("control_dpad");
-                image_control_lb = this.Content.Load<Texture2D>("control_lb"); ;
+                image_control_lb = this.Content.Load<Texture2D>("control_lb");
 
                 image_gallery_controls = this.Content.Load<Texture2D>("gallery_controls");
                 image_lock = this.Content.Load<Texture2D>("lock");
@@ -740,8 +740,8 @@ namespace Bed_Time_Nursery_Rhymes
                 if (Image < 0) Image = images.Length - 1;
                 if (Image > images.Length - 1) Image = 0;
 
-                spriteBatch.Draw(images[Image], new Vector2(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp((.3f), .25f - .0001f * Math.Abs(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
-                spriteBatch.Draw(text[Image], new Vector2(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp((.3f), .25f - .0001f * Math.Abs(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
+                spriteBatch.Draw(images[Image], new Vector2(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp(.3f, .25f - .0001f * Math.Abs(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
+                spriteBatch.Draw(text[Image], new Vector2(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount, 360), null, Color.White, 0f, new Vector2(images[Image].Width / 2, images[Image].Height / 2), MathHelper.Lerp(.3f, .25f - .0001f * Math.Abs(640 + Place * Gallery.Duration_Max - Gallery.Image * Gallery.Duration_Max + Gallery.Move_Amount - 640), Gallery.Move_Duration / (float)Gallery.Duration_Max), SpriteEffects.None, 0f);
             }
 
             for (int i = 0; i < images.Length; i++)
